@@ -1,0 +1,23 @@
+using COMMON;
+using GUI.Models;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Forms;
+
+namespace GUI.UControls
+{
+    public partial class ucProjectTreeWinForms : System.Windows.Controls.UserControl
+    {
+
+
+        public ucProjectTreeWinForms()
+        {
+            InitializeComponent();
+
+            // The project node itself is added; a TreeNode belongs to one tree at a time.
+            TreeNode channelsBranch = DataBridge.Project;
+            channelsBranch.Text = DataBridge.Project.FileName;
+            projectTree.Nodes.Add(channelsBranch);
+        }
+    }
+}
