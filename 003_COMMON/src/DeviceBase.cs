@@ -170,6 +170,18 @@ namespace COMMON
             Parent.Devices.Remove(this);
         }
 
+        public void NodeToUp()
+        {
+            int index = Parent.Devices.IndexOf(this);
+            if (index > 0) Parent.Devices.Move(index, index - 1);
+        }
+
+        public void NodeToDown()
+        {
+            int index = Parent.Devices.IndexOf(this);
+            if (index >= 0 && index < Parent.Devices.Count - 1) Parent.Devices.Move(index, index + 1);
+        }
+
         public void Paste(object obj)
         {
 

@@ -61,6 +61,18 @@ namespace COMMON
             Parent.Groups.Remove(this);
         }
 
+        public void NodeToUp()
+        {
+            int index = Parent.Groups.IndexOf(this);
+            if (index > 0) Parent.Groups.Move(index, index - 1);
+        }
+
+        public void NodeToDown()
+        {
+            int index = Parent.Groups.IndexOf(this);
+            if (index >= 0 && index < Parent.Groups.Count - 1) Parent.Groups.Move(index, index + 1);
+        }
+
         public void Paste(object obj)
         {
 

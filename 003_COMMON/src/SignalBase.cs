@@ -113,6 +113,33 @@ namespace COMMON
             return null;
         }
 
+        public void AddNode()
+        {
+
+        }
+
+        public void RemoveNode()
+        {
+            Parent.Signals.Remove(this);
+        }
+
+        public void NodeToUp()
+        {
+            int index = Parent.Signals.IndexOf(this);
+            if (index > 0) Parent.Signals.Move(index, index - 1);
+        }
+
+        public void NodeToDown()
+        {
+            int index = Parent.Signals.IndexOf(this);
+            if (index >= 0 && index < Parent.Signals.Count - 1) Parent.Signals.Move(index, index + 1);
+        }
+
+        public void Paste(object obj)
+        {
+
+        }
+
         public bool IsParentType(object obj)
         {
             return (obj is DeviceBase);
@@ -389,15 +416,17 @@ namespace COMMON
             DataUpdated?.Invoke(signal);
         }
 
+        /// <summary>
+        /// Binds the signal to a channel of a new archive file; the Modbus signals override it.
+        /// </summary>
+        public virtual ChannelWriter CreateChannel(FileCreator fileCreator, float timebase = 0.1f)
+        {
+            return null;
+        }
+
         public virtual void WriteDataToProcessArchive()
         {
             
         }
     }
-    public enum SignalTypes
-    {
-        REAL,
-        VIRTUAL,
-        IVIRTUAL
-    };
 }

@@ -1,0 +1,67 @@
+using System;
+using System.IO;
+using System.Xml;
+using PDA;
+using Xunit;
+
+namespace Tests
+{
+    public class ArchiveTests
+    {
+        [Fact]
+        public void WrittenChannelsReadBackWithNamesSpacingStartAndValues()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".pda");
+            DateTime before = DateTime.Now;
+            FileCreator creator = new FileCreator(file);
+            ChannelWriter analog = creator.CreateAnalogChannel(0, 0, "Pressure", 0.1f);
+            ChannelWriter digital = creator.CreateDigitalChannel(0, 1, "Pump", 0.5f);
+            analog.WriteData(1.5);
+            analog.WriteData(-2.25f);
+            analog.WriteData(3.0);
+            digital.WriteData(true);
+            digital.WriteData(false);
+            digital.WriteData(true);
+            digital.WriteData(true);
+            creator.Close();
+
+            FileReader reader = new FileReader(file);
+            ChannelReader[] channels = reader.Open();
+
+            Assert.InRange(reader.StartTime, before, DateTime.Now);
+            Assert.Equal(2, channels.Length);
+            Assert.IsType<AnalogChannelReader>(channels[0]);
+            Assert.Equal("Pressure", channels[0].Name);
+            Assert.Equal("Pump", channels[1].Name);
+
+            float delta = 0;
+            object data = null;
+            channels[0].Read(ref delta, ref data);
+            Assert.Equal(0.1f, delta);
+            Assert.Equal(new[] { 1.5f, -2.25f, 3.0f }, (float[])data);
+            channels[1].Read(ref delta, ref data);
+            Assert.Equal(0.5f, delta);
+            Assert.Equal(new[] { true, false, true, true }, (bool[])data);
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void TagLoggingSettingsRoundTripAndMissingAttributesFallBack()
+        {
+            ArchiveManager saved = new ArchiveManager { Directory = "/tmp/archives", TimeBase = 0.5f, IsEnable = true };
+            XmlDocument doc = new XmlDocument();
+            ArchiveManager loaded = new ArchiveManager();
+            loaded.LoadFromXML(saved.ToXMLNode(doc));
+            Assert.Equal("/tmp/archives", loaded.Directory);
+            Assert.Equal(0.5f, loaded.TimeBase);
+            Assert.True(loaded.IsEnable);
+
+            XmlElement partial = doc.CreateElement("TagLogging");
+            partial.SetAttribute("Enable", "yes");
+            loaded.LoadFromXML(partial);
+            Assert.Equal(string.Empty, loaded.Directory);
+            Assert.False(loaded.IsEnable);
+            Assert.True(float.IsNaN(loaded.TimeBase));
+        }
+    }
+}
