@@ -33,7 +33,7 @@ namespace ModbusTcpClient
             // integer division.
             Lenght = 1; //Всегда одно слово
             Arrea = mbMemoryArea.COIL;
-            SignalType = SignalTypes.Diskret;
+            SignalType = SignalTypes.BOOL;
         }
 
         /// <summary>
@@ -43,7 +43,7 @@ namespace ModbusTcpClient
         public MbCoil(XmlNode node)
         {
             Arrea = mbMemoryArea.COIL;
-            SignalType = SignalTypes.Diskret;
+            SignalType = SignalTypes.BOOL;
             Lenght = 1; //Всегда одно слово
             DefaultName = "Tag";
             SymbolName = XmlConverters.XmlNodeToString(node, "SymbolName"); //Имя тега

@@ -32,7 +32,7 @@ namespace ModbusTcpClient
             // Lenght counts bytes, so with Lenght 1 the register count from
             // GetEcvivalentRegistersCount is 1 / 2 = 0.
             Lenght = 1; //Всегда одно слово
-            SignalType = SignalTypes.Diskret;
+            SignalType = SignalTypes.BOOL;
             Arrea = mbMemoryArea.DISCRETE_INPUT;
         }
 
@@ -43,7 +43,7 @@ namespace ModbusTcpClient
         public MbDiscreteInput(XmlNode node)
         {
             Arrea = mbMemoryArea.DISCRETE_INPUT;
-            SignalType = SignalTypes.Diskret;
+            SignalType = SignalTypes.BOOL;
             Lenght = 1; //Всегда одно слово
             DefaultName = "Tag";
             SymbolName = XmlConverters.XmlNodeToString(node, "SymbolName"); //Имя тега

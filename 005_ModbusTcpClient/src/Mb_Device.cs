@@ -52,9 +52,7 @@ namespace ModbusTcpClient
         public int Port
         {
             get { return port; }
-            // The event name is "PORT" in upper case, so listeners that compare against the
-            // property name "Port" will not match it.
-            set { port = value; this.OnPropertyChanged("PORT"); }
+            set { port = value; this.OnPropertyChanged("Port"); }
         }
 
 
@@ -305,14 +303,14 @@ namespace ModbusTcpClient
             
             //Порядок чтения регистров
             allsignals = allsignals.OrderBy(o => o.Address).ToList();
-            // Each mbSingleRequest is expected to remove the signals it covers from allsignals;
-            // otherwise this loop never ends. With an empty list one request is still created.
-            do
+            // Each mbSingleRequest removes the signals it covers from allsignals; with an empty
+            // list no request is created.
+            while (allsignals.Count > 0)
             {
                 mbSingleRequest singleRequest = new mbSingleRequest(allsignals, this);
                 Packages.Add(singleRequest);
 
-            } while (allsignals.Count > 0);
+            }
         }
         #region Потоковая ф-ия 
 

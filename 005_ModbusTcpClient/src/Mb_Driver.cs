@@ -65,7 +65,8 @@ namespace ModbusTcpClient
         #region Реализуем функцию потока
         public override void Start()
         {
-            
+            // Set before the threads start: each device polls only while its driver runs.
+            IsRun = true;
             foreach (var device in Devices)
             {
                 // Skips devices that are already running, so calling Start twice does not create a
@@ -80,7 +81,6 @@ namespace ModbusTcpClient
                     device.IsRun = true;
                 }
             }
-            IsRun = true;
         }
 
         public override void Stop()

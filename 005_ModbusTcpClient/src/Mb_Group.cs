@@ -19,8 +19,6 @@ namespace ModbusTcpClient
     /// </summary>
     public class Mb_Group : GroupBase
     {
-        public Mb_Device Parent;
-       
         public Mb_Group(Mb_Device parent)
         {
             Parent = parent;
@@ -73,8 +71,7 @@ namespace ModbusTcpClient
             }
         }
         /// <summary>
-        /// Builds a group from clipboard XML. Parent stays unset here, so DeleteCMD on such a group
-        /// needs Parent assigned first.
+        /// Builds a group from clipboard XML; the device it is added to becomes its Parent.
         /// </summary>
         public Mb_Group(XElement xElement)
         {
