@@ -210,6 +210,7 @@ namespace Client
       public   void Close()
       {
          Drivers.Clear();
+         Nodes.Clear();
          FileName = string.Empty;
       }
 
@@ -250,6 +251,7 @@ namespace Client
          var driver = new ModbusTcpClient.Mb_Driver();
          driver.project = this;
          Drivers.Add(driver);
+         Nodes.Add(driver);
       }, obj => !ModbusDriverIsExist());
 
       public ICommand AddModbusTCPDriver => new DelegateCommand(obj =>
@@ -354,6 +356,11 @@ namespace Client
          var channels = GetArchiveSignals();
          TagLogging.SetSignals(channels);
          TagLogging.Start();
+         if (EnableOpcUAServer)
+         {
+            OpcServer = new OpcServer(OPCUAEndPoint);
+            OpcServer.Start();
+         }
          // IsRun becomes true and ClientStarting fires only after every driver and the archive
          // have started. An exception from any Start skips both.
          IsRun = true;
@@ -425,6 +432,7 @@ namespace Client
       public void RemoveNode(INode node)
       {
          Drivers.Remove((DriverBase)node);
+         Nodes.Remove((DriverBase)node);
       }
 
       public XmlElement ToXMLNode(XmlDocument doc)
