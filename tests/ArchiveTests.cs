@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Xml;
+using GUI.Models;
 using PDA;
 using Xunit;
 
@@ -42,6 +44,14 @@ namespace Tests
             channels[1].Read(ref delta, ref data);
             Assert.Equal(0.5f, delta);
             Assert.Equal(new[] { true, false, true, true }, (bool[])data);
+
+            // What the archive list of the program shows and draws.
+            HistoricalChannel[] historical = channels.Select(c => new HistoricalChannel(c, reader)).ToArray();
+            Assert.Equal(new[] { "Pressure", "Pump" }, historical.Select(h => h.Name));
+            Assert.Equal(TimeSpan.FromMilliseconds(500), historical[1].TimeBase);
+            Assert.Equal(reader.StartTime, historical[1].StartTime);
+            Assert.Equal(new[] { 1f, 0f, 1f, 1f }, historical[1].Points);
+            Assert.Equal(new[] { 1.5f, -2.25f, 3.0f }, historical[0].Points);
             File.Delete(file);
         }
 

@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
-using Xceed.Wpf.AvalonDock.Controls;
 using WinForms = System.Windows.Forms;
 using System.Windows.Forms.Integration;
 using ZedGraph;
@@ -731,7 +730,6 @@ namespace GUI.UControls
                 for(int i=0;i< Panelist.Count;i++) 
                 {
                     GraphPane pane = Panelist[i];
-                    pane.MaxHeight = 100;
                     pane.XAxis.Scale.IsVisible = false;
                 }
                 // Only the bottom pane shows X labels, since the X axes are synchronised. With no

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using Client.Properties;
 using COMMON;
 using System.Windows.Media.TextFormatting;
 using FontStyle = System.Windows.FontStyle;

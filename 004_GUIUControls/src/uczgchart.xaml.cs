@@ -13,7 +13,6 @@ using COMMON;
 using GUI.Models;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
-using SimaticDataBase;
 using GUI;
 using System.Windows.Media.Animation;
 using System.Security.Cryptography.X509Certificates;
