@@ -172,14 +172,12 @@ namespace COMMON
 
         public void NodeToUp()
         {
-            int index = Parent.Devices.IndexOf(this);
-            if (index > 0) Parent.Devices.Move(index, index - 1);
+            Parent.Devices.MoveItem(this, -1);
         }
 
         public void NodeToDown()
         {
-            int index = Parent.Devices.IndexOf(this);
-            if (index >= 0 && index < Parent.Devices.Count - 1) Parent.Devices.Move(index, index + 1);
+            Parent.Devices.MoveItem(this, 1);
         }
 
         public void Paste(object obj)

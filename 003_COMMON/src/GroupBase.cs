@@ -63,14 +63,12 @@ namespace COMMON
 
         public void NodeToUp()
         {
-            int index = Parent.Groups.IndexOf(this);
-            if (index > 0) Parent.Groups.Move(index, index - 1);
+            Parent.Groups.MoveItem(this, -1);
         }
 
         public void NodeToDown()
         {
-            int index = Parent.Groups.IndexOf(this);
-            if (index >= 0 && index < Parent.Groups.Count - 1) Parent.Groups.Move(index, index + 1);
+            Parent.Groups.MoveItem(this, 1);
         }
 
         public void Paste(object obj)

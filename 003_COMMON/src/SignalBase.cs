@@ -125,14 +125,12 @@ namespace COMMON
 
         public void NodeToUp()
         {
-            int index = Parent.Signals.IndexOf(this);
-            if (index > 0) Parent.Signals.Move(index, index - 1);
+            Parent.Signals.MoveItem(this, -1);
         }
 
         public void NodeToDown()
         {
-            int index = Parent.Signals.IndexOf(this);
-            if (index >= 0 && index < Parent.Signals.Count - 1) Parent.Signals.Move(index, index + 1);
+            Parent.Signals.MoveItem(this, 1);
         }
 
         public void Paste(object obj)
