@@ -14,6 +14,7 @@ namespace PDA
         internal readonly float TimeBase;
         internal readonly bool IsDigital;
         internal readonly MemoryStream Data = new MemoryStream();
+        readonly BinaryWriter writer;
         readonly object sync;
 
         internal ChannelWriter(object sync, int moduleNr, int channelNr, string name, float timebase, bool isDigital)
@@ -24,6 +25,7 @@ namespace PDA
             Name = name;
             TimeBase = timebase;
             IsDigital = isDigital;
+            writer = new BinaryWriter(Data);
         }
 
         internal int SampleSize
@@ -54,7 +56,7 @@ namespace PDA
                 }
                 else
                 {
-                    new BinaryWriter(Data).Write(value);
+                    writer.Write(value);
                 }
             }
         }
