@@ -77,6 +77,7 @@ namespace Tests
             Assert.False(project.AddModbusTCPDriverCMD.CanExecute(null));
             Assert.False(project.AddSimaticDriverCMD.CanExecute(null));
             AssertNodesAreDrivers(project);
+            Assert.Equal(new[] { "Modbus TCP", "Simatic S7" }, project.Nodes.Cast<System.Windows.Forms.TreeNode>().Select(n => n.Text));
 
             DriverBase modbus = project.Drivers[0];
             modbus.IsSelected = true;

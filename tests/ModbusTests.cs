@@ -48,13 +48,17 @@ namespace Tests
             {
                 Mb_Driver driver = new Mb_Driver(DriverXml(server.Port)) { Delay = 20 };
                 Mb_Device device = (Mb_Device)driver.Devices[0], spare = (Mb_Device)driver.Devices[1];
+                driver.AddDeviceCMD.Execute(null);
+                Mb_Device mistyped = (Mb_Device)driver.Devices[2];
+                mistyped.IP = "plc-7.invalid";
                 int connections = 0, firstScans = 0, updates = 0;
                 device.GotConnection += () => connections++;
                 device.FirstScan += () => firstScans++;
                 device.DataUpdated += () => updates++;
 
                 driver.Start();
-                Assert.True(Wait.For(() => updates > 2 && spare.IsAvailable == true));
+                Assert.True(Wait.For(() => updates > 2 && spare.IsAvailable == true && mistyped.IsAvailable == false));
+                Assert.False(mistyped.Ping());
                 Assert.Equal(1, connections);
                 Assert.Equal(1, firstScans);
                 Assert.Equal(8, device.Signals.Count);

@@ -231,6 +231,7 @@ namespace Client
          var driver = new Simatic.S7_Driver();
          driver.project = this;
          Drivers.Add(driver);
+         driver.Text = driver.Name;
          Nodes.Add(driver);
       }, obj => !SimaticDriverIsExist());
       private bool ModbusDriverIsExist()
@@ -251,6 +252,7 @@ namespace Client
          var driver = new ModbusTcpClient.Mb_Driver();
          driver.project = this;
          Drivers.Add(driver);
+         driver.Text = driver.Name;
          Nodes.Add(driver);
       }, obj => !ModbusDriverIsExist());
 

@@ -793,6 +793,8 @@ namespace GUI.UControls
             // Cleared so that a later drop without a new drag passes null, which AddSignal
             // ignores.
             DataBridge.MovableSignal = null;
+            // The drop is this chart's alone: it does not bubble on to the trends view's grid.
+            e.Handled = true;
         }
 
         private void zgChart_DragEnter(object sender, DragEventArgs e)

@@ -230,9 +230,11 @@ namespace ModbusTcpClient
         public bool Ping()
         {
             Ping pingSender = new Ping();
-            // Timeout of 100 ms. An address that cannot be resolved makes Send throw instead of
-            // returning false.
-            PingReply reply = pingSender.Send(IP, 100);
+            // Timeout of 100 ms. An address that cannot be resolved makes Send throw (PingException,
+            // or SocketException under Mono); such a node is not available either.
+            PingReply reply;
+            try { reply = pingSender.Send(IP, 100); }
+            catch (Exception e) when (e is PingException || e is SocketException) { return false; }
             if (reply.Status == IPStatus.Success)
             {
                 return true;
