@@ -1,8 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Xml;
 using GUI.Models;
+using ModbusTcpClient;
 using PDA;
 using Xunit;
 
@@ -28,7 +30,10 @@ namespace Tests
             creator.Close();
 
             FileReader reader = new FileReader(file);
-            ChannelReader[] channels = reader.Open();
+            ChannelReader[] channels;
+            // Another reader that lets others only read does not keep this one out.
+            using (new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.Read))
+                channels = reader.Open();
 
             Assert.InRange(reader.StartTime, before, DateTime.Now);
             Assert.Equal(2, channels.Length);
@@ -72,6 +77,29 @@ namespace Tests
             Assert.Equal(string.Empty, loaded.Directory);
             Assert.False(loaded.IsEnable);
             Assert.True(float.IsNaN(loaded.TimeBase));
+        }
+
+        [Fact]
+        public void LoggingWritesOneSampleEachTimeBaseEvenWhenItIsLong()
+        {
+            string directory = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Mb_Driver driver = new Mb_Driver(ModbusTests.DriverXml(502));
+            ArchiveManager manager = new ArchiveManager(driver.Signals) { Directory = directory, TimeBase = 300, IsEnable = true };
+            manager.Start();
+            Thread.Sleep(300);
+            manager.Stop();
+            manager.Close();
+
+            ChannelReader[] channels = new FileReader(Directory.GetFiles(directory, "*.pda").Single()).Open();
+            Assert.Equal(8, channels.Length);
+            Assert.All(channels, channel =>
+            {
+                float delta = 0;
+                object data = null;
+                channel.Read(ref delta, ref data);
+                Assert.Single((Array)data);
+            });
+            Directory.Delete(directory, true);
         }
     }
 }

@@ -63,6 +63,16 @@ namespace Tests
             Assert.True(reopened.TagLogging.IsEnable);
             reopened.Save(file);
             Assert.Equal(File.ReadAllText(copy), File.ReadAllText(file));
+
+            // A driver of an unknown protocol fails the whole load and leaves nothing half loaded.
+            XmlDocument unknown = new XmlDocument();
+            unknown.Load(copy);
+            unknown.DocumentElement.AppendChild(unknown.CreateElement("Driver")).Attributes.Append(unknown.CreateAttribute("Protocol")).Value = "OPC";
+            unknown.Save(copy);
+            Assert.Throws<XmlException>(() => reopened.Open(copy));
+            Assert.Empty(reopened.Drivers);
+            AssertNodesAreDrivers(reopened);
+            Assert.Equal("", reopened.FileName);
             File.Delete(file);
             File.Delete(copy);
         }
@@ -80,7 +90,7 @@ namespace Tests
             Assert.Equal(new[] { "Modbus TCP", "Simatic S7" }, project.Nodes.Cast<System.Windows.Forms.TreeNode>().Select(n => n.Text));
 
             DriverBase modbus = project.Drivers[0];
-            modbus.IsSelected = true;
+            project.Drivers[1].IsSelected = true;
             modbus.DeleteCmd.Execute(null);
             Assert.IsType<S7_Driver>(project.Drivers.Single());
             Assert.True(project.AddModbusTCPDriverCMD.CanExecute(null));

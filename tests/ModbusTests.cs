@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -7,6 +8,7 @@ using System.Xml.Linq;
 using COMMON;
 using ModbusTcpClient;
 using ModbusTcpClient.Forms;
+using ModbusTcpClient.Utilites;
 using Xunit;
 
 namespace Tests
@@ -70,6 +72,7 @@ namespace Tests
                     device.Signals.Select(s => s.StatusText));
 
                 driver.Stop();
+                Assert.True(((DeviceBase)mistyped).ProccesStream.Join(2000));
                 Thread.Sleep(200);
                 int stopped = updates;
                 Thread.Sleep(300);
@@ -97,11 +100,12 @@ namespace Tests
         [Fact]
         public void SavedDriverReadsBackAsTheSameTree()
         {
-            Mb_Driver driver = new Mb_Driver(DriverXml(502));
+            Mb_Driver driver = new Mb_Driver(DriverXml(50200));
             string saved = driver.ToXMLNode(new XmlDocument()).OuterXml;
             Mb_Driver loaded = new Mb_Driver(driver.ToXMLNode(new XmlDocument()));
 
             Assert.Equal(saved, loaded.ToXMLNode(new XmlDocument()).OuterXml);
+            Assert.Equal(50200, ((Mb_Device)loaded.Devices[0]).Port);
             Assert.Equal(2, loaded.Devices.Count);
             Assert.Equal(new[] { "Bits", "Words" }, loaded.Devices[0].Groups.Select(g => g.Name));
             Assert.Equal(8, loaded.Signals.Count);
@@ -153,6 +157,27 @@ namespace Tests
 
             pasted.DeleteCMD.Execute(null);
             Assert.Equal(new[] { "Bits", "Words" }, device.Groups.Select(g => g.Name));
+
+            // Plain text on the clipboard pastes nothing.
+            Clipboard.SetText("not a device");
+            driver.PasteCmd.Execute(null);
+            device.PasteCmd.Execute(null);
+            Assert.Equal(3, driver.Devices.Count);
+            Assert.Equal(2, device.Groups.Count);
+        }
+
+        [Fact]
+        public void EachSignalIsReadAtItsOwnAddressAndRequestsSkipLowerAddresses()
+        {
+            Assert.Equal(new[] { 10, 10, 10, 10 }, new[] { new MbCoil { Address = 10 }.GetEndAddress(), new MbDiscreteInput { Address = 10 }.GetEndAddress(),
+                new MbInputRegister { Address = 10 }.GetEndAddress(), new MbHoldingRegister { Address = 10 }.GetEndAddress() });
+
+            MbHoldingRegister high = new MbHoldingRegister { Address = 200 }, low = new MbHoldingRegister { Address = 0 };
+            List<IModbusRegister> left = new List<IModbusRegister> { high, low };
+            mbSingleRequest request = new mbSingleRequest(left, null);
+            Assert.Equal(new[] { high }, request.Signals);
+            Assert.Equal(1u, request.Count);
+            Assert.Equal(new[] { low }, left);
         }
 
         [Fact]

@@ -127,7 +127,8 @@ namespace Client
 
       /// <summary>
       /// Replaces the current project. Close runs first, so drivers from the previous project never
-      /// mix with the loaded ones.
+      /// mix with the loaded ones. A file that cannot be read, or that names an unknown driver,
+      /// leaves the project closed and the error is thrown on to the caller.
       /// </summary>
       public void Open(string filename)
       {
@@ -147,7 +148,8 @@ namespace Client
                }
                else
                {
-                  DriverBase driverBase = Utilites.Utilites.GetDriverBase(childNode);
+                  DriverBase driverBase = Utilites.Utilites.GetDriverBase(childNode)
+                     ?? throw new XmlException("Unknown driver protocol \"" + XmlConverters.XmlNodeToString(childNode, "Protocol") + "\"");
                   driverBase.project = this;
                   Drivers.Add(driverBase);
                   // The tree node shows the driver's Name.
@@ -161,19 +163,19 @@ namespace Client
             // ChangedSelectedNode.
             IsSelected = true;
          }
-         catch (Exception) { }
+         catch (Exception) { Close(); throw; }
       }
 
       /// <summary>
-      /// Answering Yes saves to the current FileName. The project is closed whichever answer is
-      /// given.
+      /// Answering Yes saves to the current FileName, or asks for one when the project has none.
+      /// The project is closed whichever answer is given.
       /// </summary>
       public void  CreateProject()
       {
          DialogResult dialogResult = System.Windows.Forms.MessageBox.Show("Вы желаете сохранить текущий проект?", "", MessageBoxButtons.YesNo);
          if (dialogResult == DialogResult.Yes)
          {
-            Save(FileName);
+            if (string.IsNullOrEmpty(FileName)) SaveAs(); else Save(FileName);
          }
          Close();
       }
@@ -184,7 +186,8 @@ namespace Client
          openFileDialog.Filter = "PDL project files (*.iocf)|*.iocf";
          if (openFileDialog.ShowDialog() == DialogResult.OK)
          {
-            Open(openFileDialog.FileName);
+            try { Open(openFileDialog.FileName); }
+            catch (Exception e) { System.Windows.Forms.MessageBox.Show(e.Message, openFileDialog.FileName); return false; }
             return true;
          }
          return false;

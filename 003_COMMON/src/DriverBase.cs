@@ -201,12 +201,10 @@ namespace COMMON
                 return new DelegateCommand(
                     obj =>
                     {
-                        // Removes the node currently selected in the project, not necessarily this
-                        // one, and only while this driver is not running. The selected node must
-                        // be a DriverBase or the cast throws.
-                        DriverBase parent = (DriverBase)project.SelectedNode;
+                        // Removes this driver from the project, whatever node is selected, and
+                        // only while this driver is not running.
                         if (IsRun == false)
-                            project.RemoveNode(parent);
+                            project.RemoveNode(this);
                     },
                     obj => true);
             }

@@ -257,10 +257,11 @@ namespace COMMON
                 return new DelegateCommand(
                     obj =>
                     {
-                        // The clipboard text must be well-formed XML or XElement.Parse throws. An
-                        // element kind that Parse does not build yields null, which AddTag drops.
+                        // Clipboard text that is not well-formed XML pastes nothing. An element
+                        // kind that Parse does not build yields null, which AddTag drops.
                         var xml = Clipboard.GetText();
-                        var x = XElement.Parse(xml);
+                        XElement x;
+                        try { x = XElement.Parse(xml); } catch (XmlException) { return; }
                         var n = SignalBase.Parse(x);
 
                         AddTag(n);

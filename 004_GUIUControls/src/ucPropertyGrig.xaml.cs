@@ -18,11 +18,11 @@ namespace GUI.UControls
         public static readonly DependencyProperty SelectedObjectProperty = DependencyProperty.Register("SelectedObject", typeof(object), typeof(ucPropertyGrig), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, Callback));
         private static void Callback(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs args)
         {
-            // Clearing first drops the old item; the new one arrives later from a thread-pool
-            // task, off the UI thread.
+            // Clearing first drops the old item; the new one arrives later through the UI thread's
+            // queue, in the order the selections were made.
             ucPropertyGrig pgrid = (ucPropertyGrig)dependencyObject;
             pgrid.pContent = null;
-            Task t = Task.Factory.StartNew(() => { pgrid.pContent = args.NewValue; });
+            pgrid.Dispatcher.BeginInvoke(new System.Action(() => { pgrid.pContent = args.NewValue; }));
         }
         public object SelectedObject
         {

@@ -95,6 +95,8 @@ namespace GUI.UControls
 
         public void ZoomEnable()
         {
+            // Before the chart exists there is nothing to set; InitZedgraphControl applies the mode.
+            if (zedGraphControl == null) return;
             // Pan is disabled so that a plain left drag draws a zoom box.
             zedGraphControl.ZoomButtons = WinForms.MouseButtons.Left;
             zedGraphControl.ZoomModifierKeys = WinForms.Keys.None;
@@ -105,6 +107,7 @@ namespace GUI.UControls
 
         public void PanEnable()
         {
+            if (zedGraphControl == null) return;
             zedGraphControl.PanButtons = WinForms.MouseButtons.Left;
             zedGraphControl.PanModifierKeys = WinForms.Keys.None;
             zedGraphControl.IsEnableZoom = false;
@@ -444,6 +447,9 @@ namespace GUI.UControls
                 {
                     master.SetLayout(g, PaneLayout.ExplicitCol12);
                 }
+                // A mode turned on before the chart existed takes effect now.
+                if (ZoomEnabled) ZoomEnable();
+                if (PanEnabled) PanEnable();
             }
         }
 
@@ -455,13 +461,17 @@ namespace GUI.UControls
                 AttachEvents();
             }
             // The pane under the cursor receives the signal. Dropping outside every pane appends a
-            // new pane.
+            // new pane and lays the panes out again.
             System.Drawing.Point p = zedGraphControl.PointToClient(WinForms.Control.MousePosition);
             ucGraphPane pane = (ucGraphPane)zedGraphControl.MasterPane.FindPane(p);
             if (pane == null)
             {
                 pane = new ucGraphPane();
                 zedGraphControl.MasterPane.PaneList.Add(pane);
+                using (Graphics g = zedGraphControl.CreateGraphics())
+                {
+                    zedGraphControl.MasterPane.SetLayout(g, PaneLayout.ExplicitCol12);
+                }
             }
 
             var signal = DataBridge.MovableSignal;
@@ -570,8 +580,9 @@ namespace GUI.UControls
 
             var dataseris = (List<zgSeries>)(channel.DataBag);
             dataseris.Add(ds);
-            // Being in Signals is what makes the timer poll this channel.
-            Signals.Add(channel);
+            // Being in Signals is what makes the timer poll this channel, once however often it
+            // was dropped.
+            if (!Signals.Contains(channel)) Signals.Add(channel);
             ResetScale();
         }
 
@@ -669,7 +680,8 @@ namespace GUI.UControls
         }
         /// <summary>
         /// Filler axes are found only by their Transparent colour, so a real axis must never be
-        /// given Color.Transparent or it is deleted here.
+        /// given Color.Transparent or it is deleted here. Each curve is pointed again at its own
+        /// axis, whose index shifts when fillers before it go.
         /// </summary>
         private void RemoteUnHidenAxis()
         {
@@ -677,7 +689,9 @@ namespace GUI.UControls
             foreach (ucGraphPane pane in panelist.PaneList)
             {
                 var yAxis = pane.YAxisList;
+                var curveAxes = pane.CurveList.Select(curve => yAxis[curve.YAxisIndex]).ToList();
                 yAxis.RemoveAll(item => item.Color == Color.Transparent);
+                for (int i = 0; i < curveAxes.Count; i++) pane.CurveList[i].YAxisIndex = yAxis.IndexOf(curveAxes[i]);
             }
         }
         public void RemoteChart(object ucChart)
@@ -704,10 +718,11 @@ namespace GUI.UControls
         }
         /// <summary>
         /// Only the auto flags are set here. The actual ranges are computed by AxisChange in
-        /// UpdateGraphPane. The chart must already exist.
+        /// UpdateGraphPane. Before the chart exists there is nothing to reset.
         /// </summary>
         public void ResetScale()
         {
+            if (zedGraphControl == null) return;
             foreach (GraphPane graph in zedGraphControl.MasterPane.PaneList)
             {
                 graph.XAxis.Scale.MinAuto = true;

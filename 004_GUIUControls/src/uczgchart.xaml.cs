@@ -89,6 +89,16 @@ namespace GUI.UControls
 
         private System.Windows.Threading.DispatcherTimer timer;
 
+        /// <summary>
+        /// This chart's series of each real-time signal; a signal on several charts has one on each.
+        /// </summary>
+        private Dictionary<SignalBase, zgSeries> seriesOfSignal = new Dictionary<SignalBase, zgSeries>();
+
+        /// <summary>
+        /// The handlers this chart gave the project, taken off again when it closes.
+        /// </summary>
+        private Action clientStarting, clientStoping;
+
         private ucTrendsView ucTrendsView;
 
         private YAxis hoveredYAxis;
@@ -148,7 +158,7 @@ namespace GUI.UControls
 
             // Each client start creates a fresh timer; ClientStoping stops the current one and
             // removes its Tick handler.
-            DataBridge.Project.ClientStarting += () =>
+            DataBridge.Project.ClientStarting += clientStarting = () =>
                 {
                     // Задаем таймер, чтобы рисовать сигналы через определенное время
                     timer = new System.Windows.Threading.DispatcherTimer();
@@ -157,7 +167,7 @@ namespace GUI.UControls
                     timer.Tick += Timer_Tick;
                 };
 
-            DataBridge.Project.ClientStoping += () =>
+            DataBridge.Project.ClientStoping += clientStoping = () =>
                 {
                     // timer is null if the client was never running while this chart existed.
                     if (timer != null)
@@ -699,11 +709,12 @@ namespace GUI.UControls
             // Подписываемся на события сигнала
             channel.DataUpdated += Signal_DataUpdated;
 
-            // Заносим в BaseModel свойсто и отправляем сигнал на график
-            channel.DataBag = dataSeries;
+            // The series is kept by this chart, not in the signal's shared DataBag, so the same
+            // signal on another chart or in the trends view keeps its own line.
+            seriesOfSignal[channel] = dataSeries;
 
-            // Signal_DataUpdated casts DataBag back to zgSeries, so DataBag must be set before the
-            // signal joins Signals, which the timer iterates.
+            // Signal_DataUpdated looks the series up, so it must be stored before the signal
+            // joins Signals, which the timer iterates.
             Signals.Add(channel);
 
             ResetScale();
@@ -716,7 +727,7 @@ namespace GUI.UControls
         private void Signal_DataUpdated(object sender)
         {
             var signal = (SignalBase)sender;
-            var dataseries = (zgSeries)signal.DataBag;
+            var dataseries = seriesOfSignal[signal];
 
             // Status to double
             double status = Convert.ToDouble(signal.Status);
@@ -812,6 +823,13 @@ namespace GUI.UControls
             // InvalidCastException.
             Grid childContainer = (Grid)this.Parent;
             childContainer.Children.Remove(this);
+
+            // A closed chart stops drawing and lets go of the project, its signals and the view.
+            clientStoping();
+            DataBridge.Project.ClientStarting -= clientStarting;
+            DataBridge.Project.ClientStoping -= clientStoping;
+            foreach (var signal in Signals) signal.DataUpdated -= Signal_DataUpdated;
+            ucTrendsView.ReDrawNotification -= UcTrendsView_RedrawNotification;
 
             // Raised after removal, so handlers see the chart already detached.
             if (AfterDeletionEvent != null)

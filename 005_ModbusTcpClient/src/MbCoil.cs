@@ -29,8 +29,7 @@ namespace ModbusTcpClient
 
         public MbCoil()
         {
-            // Lenght counts bytes, so with Lenght 1 GetEcvivalentRegistersCount gives 1 / 2 = 0 in
-            // integer division.
+            // Lenght counts addresses, so GetEcvivalentRegistersCount gives 1.
             Lenght = 1; //Всегда одно слово
             Arrea = mbMemoryArea.COIL;
             SignalType = SignalTypes.BOOL;
@@ -60,8 +59,7 @@ namespace ModbusTcpClient
         public int GetEndAddress()
         {
             int count = GetEcvivalentRegistersCount();
-            // With Lenght 1 the count is 0, so for Address 10 this returns 10 + 0 - 1 = 9, one
-            // below the start address.
+            // With Lenght 1 the count is 1, so for Address 10 this returns 10 + 1 - 1 = 10.
             return Address + count - 1;
         }
 
@@ -71,8 +69,7 @@ namespace ModbusTcpClient
         /// <returns></returns>
         public int GetEcvivalentRegistersCount()
         {
-            // Integer division: Lenght 1 gives 0, Lenght 4 gives 2.
-            return Lenght / 2;
+            return Lenght;
         }
 
         /// <summary>

@@ -29,8 +29,8 @@ namespace ModbusTcpClient
 
         public MbDiscreteInput()
         {
-            // Lenght counts bytes, so with Lenght 1 the register count from
-            // GetEcvivalentRegistersCount is 1 / 2 = 0.
+            // Lenght counts addresses, so the register count from GetEcvivalentRegistersCount
+            // is 1.
             Lenght = 1; //Всегда одно слово
             SignalType = SignalTypes.BOOL;
             Arrea = mbMemoryArea.DISCRETE_INPUT;
@@ -59,7 +59,7 @@ namespace ModbusTcpClient
         public int GetEndAddress()
         {
             int count = GetEcvivalentRegistersCount();
-            // With a count of 0 this gives Address - 1, for example 9 for Address 10.
+            // With a count of 1 this gives Address, for example 10 for Address 10.
             return Address + count - 1;
         }
 
@@ -69,8 +69,7 @@ namespace ModbusTcpClient
         /// <returns></returns>
         public int GetEcvivalentRegistersCount()
         {
-            // Integer division: Lenght 1 gives 0.
-            return Lenght / 2;
+            return Lenght;
         }
 
         /// <summary>

@@ -56,7 +56,7 @@ namespace ModbusTcpClient
         public int GetEndAddress()
         {
             int count = GetEcvivalentRegistersCount();
-            // With Lenght 1 the count is 0, so the result is Address - 1.
+            // With Lenght 1 the count is 1, so the result is Address.
             return Address + count - 1;
         }
 
@@ -66,7 +66,7 @@ namespace ModbusTcpClient
         /// <returns></returns>
         public int GetEcvivalentRegistersCount()
         {
-            return Lenght / 2;
+            return Lenght;
         }
 
         /// <summary>

@@ -62,7 +62,7 @@ namespace ModbusTcpClient
         public int GetEndAddress()
         {
             int count = GetEcvivalentRegistersCount();
-            // For Lenght 1 the count is 0, so this returns Address - 1.
+            // For Lenght 1 the count is 1, so this returns Address.
             return Address + count - 1;
         }
 
@@ -72,7 +72,7 @@ namespace ModbusTcpClient
         /// <returns></returns>
         public int GetEcvivalentRegistersCount()
         {
-            return Lenght / 2;
+            return Lenght;
         }
 
         /// <summary>

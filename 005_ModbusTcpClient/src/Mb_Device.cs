@@ -235,6 +235,7 @@ namespace ModbusTcpClient
             PingReply reply;
             try { reply = pingSender.Send(IP, 100); }
             catch (Exception e) when (e is PingException || e is SocketException) { return false; }
+            finally { pingSender.Dispose(); }
             if (reply.Status == IPStatus.Success)
             {
                 return true;
@@ -324,9 +325,9 @@ namespace ModbusTcpClient
         public override void loop()
         {
             Prepare();
-            // The outer loop retries ping and connect until polling either stops normally or is
-            // told to reconnect.
-            while (true)
+            // The outer loop retries ping and connect while the driver runs, until polling either
+            // stops normally or is told to reconnect.
+            while (Parent.IsRun)
             {
                 //Контроль за доступностью устройства
                 if (!Ping()) { IsAvailable = false; Thread.Sleep(50); continue; }
@@ -491,9 +492,9 @@ namespace ModbusTcpClient
                 return new DelegateCommand( (object obj) => {
 
                     var buff = Clipboard.GetText();
-                    // Clipboard text that is not XML makes XElement.Parse throw XmlException,
-                    // which is not caught here.
-                    XElement xel = XElement.Parse(buff);
+                    // Clipboard text that is not XML pastes nothing.
+                    XElement xel;
+                    try { xel = XElement.Parse(buff); } catch (XmlException) { return; }
 
                     var group = CreateMbGroupFromClipboard(xel);
                     if (group != null) AddGroup(group);

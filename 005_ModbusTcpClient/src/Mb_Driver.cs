@@ -97,7 +97,8 @@ namespace ModbusTcpClient
         /// Сохраняем конфигурацию опроса в XML-файл
         /// </summary>
         /// <param name="patch"></param>
-        public void SaveAs(string patch)
+        /// <returns>false when the save failed</returns>
+        public bool SaveAs(string patch)
         {
             try
             {
@@ -107,10 +108,12 @@ namespace ModbusTcpClient
                 // Any failure, such as a bad path or denied access, is shown in a message box and
                 // not rethrown.
                 xdoc.Save(patch);
+                return true;
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.ToString(), "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
             }
         }
 
@@ -123,10 +126,9 @@ namespace ModbusTcpClient
             sfd.Filter = "xml files (*.xml)|*.xml|All files (*.*)|*.*";
             if (sfd.ShowDialog() == DialogResult.OK)
             {
-                SaveAs(sfd.FileName);
-                // The success message is shown even when the save failed and already showed an
-                // error.
-                MessageBox.Show("Проект успешно сохранен!", "Уведомление", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                // The success message is shown only when the save did not fail.
+                if (SaveAs(sfd.FileName))
+                    MessageBox.Show("Проект успешно сохранен!", "Уведомление", MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
         }
 
@@ -211,7 +213,9 @@ namespace ModbusTcpClient
                 return new DelegateCommand( (object obj) => {
 
                     var buff = Clipboard.GetText();
-                    XElement xel = XElement.Parse(buff);
+                    // Clipboard text that is not XML pastes nothing.
+                    XElement xel;
+                    try { xel = XElement.Parse(buff); } catch (XmlException) { return; }
 
                     DeviceBase device = CreateMbDeviceFromClipboard(xel);
                     if (device != null) AddDevice(device);

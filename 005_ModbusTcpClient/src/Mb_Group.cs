@@ -228,8 +228,7 @@ namespace ModbusTcpClient
             }
         }
         /// <summary>
-        /// Clipboard text must be a single XML element; other text makes XElement.Parse throw
-        /// inside the command.
+        /// Clipboard text must be a single XML element; other text pastes nothing.
         /// </summary>
         public override ICommand PasteCmd
         {
@@ -237,7 +236,8 @@ namespace ModbusTcpClient
             {
                 return new DelegateCommand(obj => {
                     string clipboardText = System.Windows.Clipboard.GetText();
-                    XElement xel = XElement.Parse(clipboardText);
+                    XElement xel;
+                    try { xel = XElement.Parse(clipboardText); } catch (XmlException) { return; }
                     var sig = CreateMbsignalFromClipboard(xel);
                     AddTag(sig);
 

@@ -121,9 +121,10 @@ namespace PDA
         /// </summary>
         public void Stop()
         {
-            // This only clears the flag. The thread exits after its current Update, and the open
-            // file stays open until Close.
+            // Clears the flag and waits for the thread to finish its current Update, so Close does
+            // not race it. The open file stays open until Close.
             IsRun = false;
+            processThread?.Join();
         }
 
 
@@ -167,10 +168,10 @@ namespace PDA
 
         TimeSpan TimeToFloat(float time)
         {
-            // Seconds to 100 ns ticks: 0.5 gives 5,000,000 ticks. An int holds this only up to
-            // about 214 seconds.
-            int ticks = (int)(timebase * 10000000.0f);
-            TimeSpan ts = new TimeSpan(ticks);
+            // Seconds to 100 ns ticks: 0.5 gives 5,000,000 ticks. A TimeBase that is not above
+            // zero, such as NaN from a missing attribute, gives 0, so every pass writes.
+            double ticks = timebase * 10000000.0;
+            TimeSpan ts = new TimeSpan(ticks > 0 ? (long)ticks : 0);
             return ts;
         }
         string DateTimeFormat(DateTime dt)

@@ -58,7 +58,7 @@ namespace PDA
         {
             // The whole file is held in memory, and every channel reader is given the same byte
             // array.
-            FileStream fstream = new FileStream(filename, FileMode.Open);
+            FileStream fstream = new FileStream(filename, FileMode.Open, FileAccess.Read);
             byte[] buffer = new byte[fstream.Length];
             fstream.Read(buffer, 0, buffer.Length);
             fstream.Close();

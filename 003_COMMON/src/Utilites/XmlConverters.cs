@@ -55,8 +55,8 @@ namespace COMMON.Utilites
                 XmlNode item = node.Attributes.GetNamedItem(XmlNodeStr);
                 if (item.Value != string.Empty)
                 {
-                    // Values beyond the Int16 range overflow into the catch and return -1.
-                    return Convert.ToInt16(item.Value);
+                    // Values beyond the Int32 range overflow into the catch and return -1.
+                    return Convert.ToInt32(item.Value);
                 }
             }
             catch(Exception)

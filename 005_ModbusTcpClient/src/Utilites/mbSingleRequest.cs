@@ -94,15 +94,15 @@ namespace ModbusTcpClient.Utilites
         }
 
         /// <summary>
-        /// A signal joins only if it is in the same area, at most one address past the current last
-        /// one, and within 127 addresses of the first.
+        /// A signal joins only if it is in the same area, at the current last address or one past
+        /// it, and within 127 addresses of the first.
         /// </summary>
         private bool AddressSpaceIsValid(IModbusRegister signal)
         {
             bool result = false;
             var lastsignal = Signals[Signals.Count - 1];
             result = MemmoryArea == signal.Arrea;
-            result &= (signal.Address - lastsignal.Address) <= 1;
+            result &= (signal.Address - lastsignal.Address) <= 1 && signal.Address >= lastsignal.Address;
 
             var lenght = (signal.Address - FirstSignal.Address);
 

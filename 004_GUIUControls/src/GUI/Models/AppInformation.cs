@@ -44,9 +44,9 @@ namespace GUI.Models
 
                 // Создает счетчик для загрузки процессора 
                 string assemblyName = Assembly.GetExecutingAssembly().GetName().Name;
-                // The counter instance is the assembly name plus ".exe", so it matches only a
-                // process running under that executable name.
-                cpucounter = new PerformanceCounter("Processor", "% Processor Time", assemblyName + ".exe");
+                // The counter instance is the assembly name, which is this process's name. It is
+                // made once: a new counter's first sample is always 0.
+                cpucounter = cpucounter ?? new PerformanceCounter("Process", "% Processor Time", assemblyName);
 
                 // Выдает значение пользования процессором
                 return cpucounter.NextValue().ToString();
@@ -90,6 +90,7 @@ namespace GUI.Models
             // поэтому SC слушает это событие
             DataBridge.AppIsLoaded += () =>
                 {
+                    isLoaded = true;
                     // Все процессы системы
                     Process[] processes = Process.GetProcesses();
 
