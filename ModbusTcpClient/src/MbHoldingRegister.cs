@@ -126,7 +126,7 @@ namespace ModbusTcpClient
         {
             // Register index relative to the request start; an Address below the start wraps when
             // cast to ushort.
-            ushort relativeStartIndex = (ushort)((int)this.Address - startbytefromrequest);
+            ushort relativeStartIndex = (ushort)(this.Address - startbytefromrequest);
 
             if (bytes == null)
             {

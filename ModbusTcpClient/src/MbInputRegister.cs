@@ -134,7 +134,7 @@ namespace ModbusTcpClient
         {
             // Position of this register within the response, counted in registers from the request
             // start; if Address lies below the start, the cast to ushort wraps to a large index.
-            ushort relativeStartIndex = (ushort)((int)this.Address - startbytefromrequest);
+            ushort relativeStartIndex = (ushort)(this.Address - startbytefromrequest);
             
 
             if (bytes == null)

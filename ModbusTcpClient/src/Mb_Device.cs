@@ -254,7 +254,7 @@ namespace ModbusTcpClient
                 // exception is reported to the caller as false.
                 client = new TcpClient(this.IP, this.Port);
                 var factory = new NModbus.ModbusFactory();
-                MbMaser = factory.CreateMaster(client);
+                MbMaster = factory.CreateMaster(client);
                 return true;
             }
             catch (Exception)
@@ -317,7 +317,7 @@ namespace ModbusTcpClient
         }
         #region Потоковая ф-ия 
 
-        internal NModbus.IModbusMaster MbMaser;
+        internal NModbus.IModbusMaster MbMaster;
 
         /// <summary>
         /// Общая процедура работы устройства

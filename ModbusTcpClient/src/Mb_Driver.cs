@@ -96,9 +96,9 @@ namespace ModbusTcpClient
         /// <summary>
         /// Сохраняем конфигурацию опроса в XML-файл
         /// </summary>
-        /// <param name="patch"></param>
+        /// <param name="path"></param>
         /// <returns>false when the save failed</returns>
-        public bool SaveAs(string patch)
+        public bool SaveAs(string path)
         {
             try
             {
@@ -107,7 +107,7 @@ namespace ModbusTcpClient
                 xdoc.AppendChild(xNode);
                 // Any failure, such as a bad path or denied access, is shown in a message box and
                 // not rethrown.
-                xdoc.Save(patch);
+                xdoc.Save(path);
                 return true;
             }
             catch (Exception ex)

@@ -133,27 +133,27 @@ namespace ModbusTcpClient
                 return mbHoldingRegister;
             }else if ( xElement.Name == "InputRegister")
             {
-                MbInputRegister mbHoldingRegister = new MbInputRegister();
-                mbHoldingRegister.SymbolName = xElement.Attribute("SymbolName").Value;
-                mbHoldingRegister.Address = ushort.Parse(xElement.Attribute("MbAddress").Value);
-                mbHoldingRegister.Format = xElement.Attribute("Format").Value;
-                mbHoldingRegister.Factor = double.Parse(xElement.Attribute("Factor").Value);
-                mbHoldingRegister.Offset = double.Parse(xElement.Attribute("Offset").Value);
-                return mbHoldingRegister;
+                MbInputRegister inputRegister = new MbInputRegister();
+                inputRegister.SymbolName = xElement.Attribute("SymbolName").Value;
+                inputRegister.Address = ushort.Parse(xElement.Attribute("MbAddress").Value);
+                inputRegister.Format = xElement.Attribute("Format").Value;
+                inputRegister.Factor = double.Parse(xElement.Attribute("Factor").Value);
+                inputRegister.Offset = double.Parse(xElement.Attribute("Offset").Value);
+                return inputRegister;
             }
             else if (xElement.Name == "DiscreteInput")
             {
-                MbDiscreteInput mbHoldingRegister = new MbDiscreteInput();
-                mbHoldingRegister.SymbolName = xElement.Attribute("SymbolName").Value;
-                mbHoldingRegister.Address = ushort.Parse(xElement.Attribute("MbAddress").Value);
-                return mbHoldingRegister;
+                MbDiscreteInput discreteInput = new MbDiscreteInput();
+                discreteInput.SymbolName = xElement.Attribute("SymbolName").Value;
+                discreteInput.Address = ushort.Parse(xElement.Attribute("MbAddress").Value);
+                return discreteInput;
             }
             else if (xElement.Name == "Coil")
             {
-                MbCoil mbHoldingRegister = new MbCoil();
-                mbHoldingRegister.SymbolName = xElement.Attribute("SymbolName").Value;
-                mbHoldingRegister.Address = ushort.Parse(xElement.Attribute("MbAddress").Value);
-                return mbHoldingRegister;
+                MbCoil coil = new MbCoil();
+                coil.SymbolName = xElement.Attribute("SymbolName").Value;
+                coil.Address = ushort.Parse(xElement.Attribute("MbAddress").Value);
+                return coil;
             }
             else return null;
         }
@@ -222,8 +222,8 @@ namespace ModbusTcpClient
             get
             {
                 return new DelegateCommand(obj => {
-                    var newSig = new FormAddMbRegistersArray(this);
-                    newSig.Show();
+                    var form = new FormAddMbRegistersArray(this);
+                    form.Show();
                 }, o => true);
             }
         }

@@ -123,7 +123,6 @@ namespace ModbusTcpClient.Utilites
                     return false;
                 }
                 StartRegistrID = Signals[0].Address;
-                var lenght = (Signals[Signals.Count - 1].Address) - StartRegistrID + 2;
                 switch (MemmoryArea)
                 {
                     case mbMemoryArea.COIL:
@@ -160,14 +159,14 @@ namespace ModbusTcpClient.Utilites
             ushort lastReg = Signals[Signals.Count - 1].Address;
             int quantity =lastReg - firstReg +1;
 
-            var read = PointerDevice.MbMaser.ReadHoldingRegisters( (byte) PointerDevice.ID, firstReg, (ushort)quantity);
+            var read = PointerDevice.MbMaster.ReadHoldingRegisters( (byte) PointerDevice.ID, firstReg, (ushort)quantity);
             if(read.Length == 0)
             {  return; }
             for(int i = 0; i<Signals.Count; i++)
             {
                 var sig = Signals[i];
-                int totest = sig.Address - firstReg;
-                sig.SetValue(read[totest]);                
+                int offset = sig.Address - firstReg;
+                sig.SetValue(read[offset]);                
             }
         }
         private void ReadAsInputRegisters()
@@ -176,14 +175,14 @@ namespace ModbusTcpClient.Utilites
             ushort lastReg = Signals[Signals.Count - 1].Address;
             int quantity = lastReg - firstReg + 1;
 
-            var read = PointerDevice.MbMaser.ReadInputRegisters((byte)PointerDevice.ID, firstReg, (ushort)quantity);
+            var read = PointerDevice.MbMaster.ReadInputRegisters((byte)PointerDevice.ID, firstReg, (ushort)quantity);
             if (read.Length == 0)
             { return; }
             for (int i = 0; i < Signals.Count; i++)
             {
                 var sig = Signals[i];
-                int totest = sig.Address - firstReg;
-                sig.SetValue(read[totest]);
+                int offset = sig.Address - firstReg;
+                sig.SetValue(read[offset]);
             }
         }
         /// <summary>
@@ -195,14 +194,14 @@ namespace ModbusTcpClient.Utilites
             ushort lastReg = Signals[Signals.Count - 1].Address;
             int quantity = lastReg - firstReg + 1;
 
-            var read = PointerDevice.MbMaser.ReadCoils((byte)PointerDevice.ID, firstReg, (ushort)quantity);
+            var read = PointerDevice.MbMaster.ReadCoils((byte)PointerDevice.ID, firstReg, (ushort)quantity);
             if (read.Length == 0)
             { return; }
             for (int i = 0; i < Signals.Count; i++)
             {
                 var sig = Signals[i];
-                int totest = sig.Address - firstReg;
-                sig.SetValue(read[totest]);
+                int offset = sig.Address - firstReg;
+                sig.SetValue(read[offset]);
             }
         }
         private void ReadAsDiscreteInputs()
@@ -211,14 +210,14 @@ namespace ModbusTcpClient.Utilites
             ushort lastReg = Signals[Signals.Count - 1].Address;
             int quantity = lastReg - firstReg + 1;
 
-            var read = PointerDevice.MbMaser.ReadInputs((byte)PointerDevice.ID, firstReg, (ushort)quantity);
+            var read = PointerDevice.MbMaster.ReadInputs((byte)PointerDevice.ID, firstReg, (ushort)quantity);
             if (read.Length == 0)
             { return; }
             for (int i = 0; i < Signals.Count; i++)
             {
                 var sig = Signals[i];
-                int totest = sig.Address - firstReg;
-                sig.SetValue(read[totest]);
+                int offset = sig.Address - firstReg;
+                sig.SetValue(read[offset]);
             }
         }
     }
