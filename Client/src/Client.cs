@@ -153,8 +153,8 @@ namespace Client
                   driverBase.project = this;
                   Drivers.Add(driverBase);
                   // The tree node shows the driver's Name.
-                  System.Windows.Forms.TreeNode node = driverBase;  node.Text = driverBase.Name;
-                  Nodes.Add(node);
+                  driverBase.Text = driverBase.Name;
+                  Nodes.Add(driverBase);
                   // FileName is only set once at least one driver element has been read.
                   FileName = filename;
                }
@@ -201,11 +201,11 @@ namespace Client
       public   ICommand                   CloseProjectCMD       => new DelegateCommand(obj =>              { Close(); },                 obj => true);
       public   ICommand                   OpenProjectCMD        => new DelegateCommand(obj =>              { OpenBrouse(); },            obj => true);
       public   ICommand                   ChangeDirectoryArchivesCMD
-                                                                => new DelegateCommand(obj =>              { System.Windows.Forms.FolderBrowserDialog openFileDialog = new System.Windows.Forms.FolderBrowserDialog();
-                                                                                                               openFileDialog.Description = "Выбор директории для хранения архивов значений процесса";
-                                                                                                               if (openFileDialog.ShowDialog() == DialogResult.OK)
+                                                                => new DelegateCommand(obj =>              { System.Windows.Forms.FolderBrowserDialog folderBrowserDialog = new System.Windows.Forms.FolderBrowserDialog();
+                                                                                                               folderBrowserDialog.Description = "Выбор директории для хранения архивов значений процесса";
+                                                                                                               if (folderBrowserDialog.ShowDialog() == DialogResult.OK)
                                                                                                                {
-                                                                                                                  TagLogging.Directory = openFileDialog.SelectedPath;
+                                                                                                                  TagLogging.Directory = folderBrowserDialog.SelectedPath;
                                                                                                                }},         obj => true);
       public   ICommand                   PasteCmd             => new DelegateCommand(obj => { },                           obj => true);
       public   ICommand                   CopyCmd              => new DelegateCommand(obj => { },                           obj => true);
@@ -337,8 +337,7 @@ namespace Client
          {
             if (signal.IsRunEnable)
             {
-               IChannel chan = signal;
-               list.Add(chan);
+               list.Add(signal);
             }
          }
          return list;

@@ -153,7 +153,7 @@ namespace PDA
                 {
                     // The next write is scheduled from the current time, not the previous due
                     // time, so a late pass shifts all later writes.
-                    nextTimeWriteDataToPDAFile = currentTime + TimeToFloat(TimeBase);
+                    nextTimeWriteDataToPDAFile = currentTime + SecondsToTimeSpan(TimeBase);
                     return true;
                 }
             }
@@ -166,17 +166,16 @@ namespace PDA
             return dt1;
         }
 
-        TimeSpan TimeToFloat(float time)
+        TimeSpan SecondsToTimeSpan(float seconds)
         {
             // Seconds to 100 ns ticks: 0.5 gives 5,000,000 ticks. A TimeBase that is not above
             // zero, such as NaN from a missing attribute, gives 0, so every pass writes.
-            double ticks = timebase * 10000000.0;
+            double ticks = seconds * (double)TimeSpan.TicksPerSecond;
             TimeSpan ts = new TimeSpan(ticks > 0 ? (long)ticks : 0);
             return ts;
         }
         string DateTimeFormat(DateTime dt)
         {
-            DateTime dtNome = RoundDateTime(dt);
            // The name uses the actual start minute. A file opened at 14:37 ends in "1437", and the
            // next one is still due at 15:00.
            return dt.ToString("yyyyMMdd HHmm");
@@ -278,8 +277,8 @@ namespace PDA
 
         void AddXMLAtribut(XmlElement xNode, string Key, string Value)
         {
-            XmlDocument dodoc = xNode.OwnerDocument;
-            XmlAttribute xattr = dodoc.CreateAttribute(Key);
+            XmlDocument doc = xNode.OwnerDocument;
+            XmlAttribute xattr = doc.CreateAttribute(Key);
             xattr.Value = Value;
             xNode.Attributes.Append(xattr);
         }

@@ -11,12 +11,12 @@ namespace Client.Utilites
       /// </summary>
       public static DriverBase GetDriverBase(XmlNode xmlNode)
       {
-         var ar = XmlConverters.XmlNodeToString(xmlNode, "Protocol").ToUpper();
-         if (ar == "UNIVERSALSIMATICDRIVER TCP")
+         var protocol = XmlConverters.XmlNodeToString(xmlNode, "Protocol").ToUpper();
+         if (protocol == "UNIVERSALSIMATICDRIVER TCP")
          {
             return new Simatic.S7_Driver(xmlNode);
          }
-         if (ar == "MODBUS TCP")
+         if (protocol == "MODBUS TCP")
          {
             return new ModbusTcpClient.Mb_Driver(xmlNode);
          }
