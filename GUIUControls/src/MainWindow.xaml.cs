@@ -64,7 +64,7 @@ namespace GPDL
 
         void AddChart_Click(object sender, RoutedEventArgs e)
         {
-            trendsView.RemoteChart(new ucZgChart(trendsView));
+            trendsView.AddChart(new ucZgChart(trendsView));
         }
     }
 

@@ -71,7 +71,7 @@ namespace GUI.UControls
 
                     // Stored before DoDragDrop, which does not return until the drop finishes, so
                     // a chart receiving the drop can read it.
-                    DataBridge.MovableSignal = (HistoricalChannel)data;
+                    DataBridge.MovableSignal = data;
 
                     // The drag source is this whole control, not the item under the pointer.
                     DragDrop.DoDragDrop(this,

@@ -103,13 +103,13 @@ namespace GUI.UControls
             this.XAxis.MajorGrid.IsVisible = true;
 
             this.XAxis.MajorGrid.Color =GridColor;
-            this.XAxis.MajorGrid.PenWidth = (float)0.2;
+            this.XAxis.MajorGrid.PenWidth = 0.2f;
             this.XAxis.MajorGrid.DashOn = 2;
             this.XAxis.MajorGrid.DashOff = 2;
 
             this.XAxis.MinorGrid.IsVisible = false;
             this.XAxis.MinorGrid.Color = GridColor;
-            this.XAxis.MinorGrid.PenWidth = (float)0.1;
+            this.XAxis.MinorGrid.PenWidth = 0.1f;
             this.XAxis.MinorGrid.DashOn = 2;
             this.XAxis.MinorGrid.DashOff = 2;
             

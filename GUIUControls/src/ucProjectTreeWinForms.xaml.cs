@@ -15,9 +15,9 @@ namespace GUI.UControls
             InitializeComponent();
 
             // The project node itself is added; a TreeNode belongs to one tree at a time.
-            TreeNode channelsBranch = DataBridge.Project;
-            channelsBranch.Text = DataBridge.Project.FileName;
-            projectTree.Nodes.Add(channelsBranch);
+            TreeNode projectNode = DataBridge.Project;
+            projectNode.Text = DataBridge.Project.FileName;
+            projectTree.Nodes.Add(projectNode);
         }
     }
 }

@@ -56,8 +56,8 @@ namespace GUI.UControls
         public void SetDataContext(object DataContextObj)
         {
             // Follows SelectedNode one-way; a later call replaces this binding.
-            var dialogInitiatingButtonBinding = new Binding { Source = DataContextObj, Path = new PropertyPath("SelectedNode"), Mode = BindingMode.OneWay };
-            this.SetBinding(ucPropertyGrig.SelectedObjectProperty, dialogInitiatingButtonBinding);
+            var selectedNodeBinding = new Binding { Source = DataContextObj, Path = new PropertyPath("SelectedNode"), Mode = BindingMode.OneWay };
+            this.SetBinding(ucPropertyGrig.SelectedObjectProperty, selectedNodeBinding);
         }
 
 

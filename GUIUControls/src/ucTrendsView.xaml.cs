@@ -343,9 +343,9 @@ namespace GUI.UControls
         }
         private void Timer_Tick(object s, EventArgs e)
         {
-            foreach (SignalBase idemAddress in Signals)
+            foreach (SignalBase signal in Signals)
             {
-                Signal_DataUpdated(idemAddress);
+                Signal_DataUpdated(signal);
             }
         }
         /// <summary>
@@ -396,8 +396,6 @@ namespace GUI.UControls
         /// </summary>
         private void AcceptVisiblityRange()
         {
-
-            MasterPane masterPane = zedGraphControl.MasterPane;
 
             CurrentTime = new XDate(DateTime.Now);
             double deltaTime = CurrentTime - PrevTime;
@@ -549,10 +547,10 @@ namespace GUI.UControls
                 // Sample i is placed at StartTime + i × TimeBase. With a 100 ms base, sample 3
                 // lands 300 ms after the start.
                 long delta_ticks = channel.TimeBase.Ticks * i;
-                var dt_current = (DateTime)new XDate(channel.StartTime + new TimeSpan(delta_ticks));
+                DateTime dt_current = new XDate(channel.StartTime + new TimeSpan(delta_ticks));
 
-                var signal = points[i];
-                ds.Append(dt_current, signal);
+                var value = points[i];
+                ds.Append(dt_current, value);
             }
             ResetScale();
         }
@@ -578,8 +576,8 @@ namespace GUI.UControls
                 channel.DataBag = new List<zgSeries>();
             }
 
-            var dataseris = (List<zgSeries>)(channel.DataBag);
-            dataseris.Add(ds);
+            var dataSeries = (List<zgSeries>)channel.DataBag;
+            dataSeries.Add(ds);
             // Being in Signals is what makes the timer poll this channel, once however often it
             // was dropped.
             if (!Signals.Contains(channel)) Signals.Add(channel);
@@ -600,7 +598,7 @@ namespace GUI.UControls
             }
             // Axes are rebalanced even when the dropped object is of neither type and nothing was
             // added.
-            CreateHidenYAxis();
+            CreateHiddenYAxes();
             zedGraphControl.AxisChange();
             zedGraphControl.Invalidate();
             zedGraphControl.Refresh();
@@ -628,13 +626,12 @@ namespace GUI.UControls
 
             for (int i = 0; i < zedGraphControl.MasterPane.PaneList.Count; i++)
             {
-                bool isLastpane = zedGraphControl.MasterPane.PaneList.Count - 1 == i;
                 GraphPane pane1 = zedGraphControl.MasterPane.PaneList[i];
                 pane1.XAxis.Scale.IsVisible = true;
                 XDate currTime = new XDate(DateTime.Now);
-                XDate PrevTime = new XDate(DateTime.Now.AddMinutes(-5));
+                XDate prevTime = new XDate(DateTime.Now.AddMinutes(-5));
 
-                pane1.XAxis.Scale.Min = PrevTime;
+                pane1.XAxis.Scale.Min = prevTime;
                 pane1.XAxis.Scale.Max = currTime;
             }
 
@@ -663,18 +660,18 @@ namespace GUI.UControls
         /// width and their plot areas line up. Example: pane A has 3 value axes and pane B has 1,
         /// so B gets 2 fillers.
         /// </summary>
-        private void CreateHidenYAxis()
+        private void CreateHiddenYAxes()
         {
-            RemoteUnHidenAxis();//Необходимо удалить старые оси, вместо того чтобы 
-            var panelist = zedGraphControl.MasterPane;
-            int hinestYaxisCount = GetMaxYAxisInPanes();
+            RemoveHiddenYAxes();//Необходимо удалить старые оси, вместо того чтобы 
+            var masterPane = zedGraphControl.MasterPane;
+            int highestYAxisCount = GetMaxYAxisInPanes();
 
-            foreach (ucGraphPane pane in panelist.PaneList)
+            foreach (ucGraphPane pane in masterPane.PaneList)
             {
-                int lnd = hinestYaxisCount - (pane.YAxisList.Count - 1); //-1 потому как в каждом графике есть главная ось
-                for (int i = 0; i < lnd; i++)
+                int fillerCount = highestYAxisCount - (pane.YAxisList.Count - 1); //-1 потому как в каждом графике есть главная ось
+                for (int i = 0; i < fillerCount; i++)
                 {
-                    int newAxisIndex = CreateYAxis(pane, Color.Transparent, false);
+                    CreateYAxis(pane, Color.Transparent, false);
                 }
             }
         }
@@ -683,10 +680,10 @@ namespace GUI.UControls
         /// given Color.Transparent or it is deleted here. Each curve is pointed again at its own
         /// axis, whose index shifts when fillers before it go.
         /// </summary>
-        private void RemoteUnHidenAxis()
+        private void RemoveHiddenYAxes()
         {
-            var panelist = zedGraphControl.MasterPane;
-            foreach (ucGraphPane pane in panelist.PaneList)
+            var masterPane = zedGraphControl.MasterPane;
+            foreach (ucGraphPane pane in masterPane.PaneList)
             {
                 var yAxis = pane.YAxisList;
                 var curveAxes = pane.CurveList.Select(curve => yAxis[curve.YAxisIndex]).ToList();
@@ -694,7 +691,7 @@ namespace GUI.UControls
                 for (int i = 0; i < curveAxes.Count; i++) pane.CurveList[i].YAxisIndex = yAxis.IndexOf(curveAxes[i]);
             }
         }
-        public void RemoteChart(object ucChart)
+        public void AddChart(object ucChart)
         {
             // The argument must be a UIElement or the cast throws.
             mainGrid.Children.Add((UIElement)ucChart);
@@ -739,8 +736,6 @@ namespace GUI.UControls
         {
             try
             {
-                int yAxisInPaneCount = GetMaxYAxisInPanes();
-                
                 var Panelist = zedGraphControl.MasterPane.PaneList;
                 for(int i=0;i< Panelist.Count;i++) 
                 {
@@ -757,7 +752,7 @@ namespace GUI.UControls
                 zedGraphControl.Invalidate();
                 zedGraphControl.Refresh();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
         }

@@ -78,7 +78,7 @@ namespace GUI.UControls
 
                         // Set before DoDragDrop, which blocks until the drop ends, so drop targets
                         // can read it during the drop.
-                        DataBridge.MovableSignal = (SignalBase)data;
+                        DataBridge.MovableSignal = data;
 
                         DragDrop.DoDragDrop(this,
                             data,

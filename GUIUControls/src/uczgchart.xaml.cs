@@ -200,7 +200,7 @@ namespace GUI.UControls
             // Double click for show form property
             zedGraph.MouseDoubleClick += (s, e) => 
             { 
-                FormProperty frProperty = new FormProperty(zedGraph.GraphPane); 
+                new FormProperty(zedGraph.GraphPane); 
             }; 
         }
 
@@ -783,13 +783,11 @@ namespace GUI.UControls
             // Any other type, including null, is ignored.
             if (signal is SignalBase)
             {
-                SignalBase sb = (SignalBase)signal;
-                AddRealtimeChannel(sb);
+                AddRealtimeChannel((SignalBase)signal);
             }
             else if (signal is HistoricalChannel)
             {
-                HistoricalChannel hc = (HistoricalChannel)signal;
-                AddHistoricalChannel(hc);
+                AddHistoricalChannel((HistoricalChannel)signal);
             }
         }
 

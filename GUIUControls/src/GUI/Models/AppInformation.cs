@@ -24,8 +24,7 @@ namespace GUI.Models
             get
             {
                 // "v" followed by the four-part assembly version, Major.Minor.Build.Revision.
-                string version = "v" + Assembly.GetExecutingAssembly().GetName().Version.ToString();
-                return version;
+                return "v" + Assembly.GetExecutingAssembly().GetName().Version.ToString();
             }
         }
 
@@ -91,17 +90,7 @@ namespace GUI.Models
             DataBridge.AppIsLoaded += () =>
                 {
                     isLoaded = true;
-                    // Все процессы системы
-                    Process[] processes = Process.GetProcesses();
-
-                    foreach (var process in processes)
-                    {
-                        // Имя процесса
-                        var n = process.ProcessName;
-                    }
-
                     memcounter = new PerformanceCounter("Memory", "% Committed Bytes In Use");
-                    var procs = Process.GetProcesses();
 
                     // Создает сrossthread таймер для приложения
                     DispatcherTimer timer = new DispatcherTimer { Interval = new TimeSpan(0, 0, 0, 0, 500) };
