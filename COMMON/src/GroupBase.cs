@@ -262,9 +262,9 @@ namespace COMMON
                         var xml = Clipboard.GetText();
                         XElement x;
                         try { x = XElement.Parse(xml); } catch (XmlException) { return; }
-                        var n = SignalBase.Parse(x);
+                        var signal = SignalBase.Parse(x);
 
-                        AddTag(n);
+                        AddTag(signal);
                     },
                     obj => true);
             }

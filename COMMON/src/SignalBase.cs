@@ -59,13 +59,13 @@ namespace COMMON
         {
             if (xElement.Name == "HoldingRegister")
             {
-                var ts = new AnalogSignalBase();
-                ts.SymbolName = xElement.Attribute("SymbolName").Value;
-                ts.Address = xElement.Attribute("MbAddress").Value;
-                ts.Format = xElement.Attribute("Format").Value;
-                ts.Factor = double.Parse(xElement.Attribute("Factor").Value);
-                ts.Offset = double.Parse(xElement.Attribute("Offset").Value);
-                return ts;
+                var signal = new AnalogSignalBase();
+                signal.SymbolName = xElement.Attribute("SymbolName").Value;
+                signal.Address = xElement.Attribute("MbAddress").Value;
+                signal.Format = xElement.Attribute("Format").Value;
+                signal.Factor = double.Parse(xElement.Attribute("Factor").Value);
+                signal.Offset = double.Parse(xElement.Attribute("Offset").Value);
+                return signal;
             }
             else if (xElement.Name == "InputRegister")
             {
@@ -334,7 +334,7 @@ namespace COMMON
 
             int num = 0;
 
-            bool isNumber = Int32.TryParse(number, out num);
+            Int32.TryParse(number, out num);
 
             return num;
         }
@@ -394,8 +394,8 @@ namespace COMMON
                                         // DataBridge.ViewModel must derive from BaseModel or the
                                         // cast throws. The base DataTransferBetweenModels does
                                         // nothing.
-                                        var obj2 = (BaseModel)DataBridge.ViewModel;
-                                        obj2.DataTransferBetweenModels(this);
+                                        var viewModel = (BaseModel)DataBridge.ViewModel;
+                                        viewModel.DataTransferBetweenModels(this);
                                     },
                     obj => (true));
             }
